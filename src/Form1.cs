@@ -81,6 +81,10 @@ namespace Pro_browser_testing
             // Set up Tab Control
             tabControl = new TabControl() { Dock = DockStyle.Fill };
             Controls.Add(tabControl);
+            // Docking lays out the last child first: the panel goes on top, the bookmark bar under
+            // it, and the tabs fill what is left.
+            tabControl.BringToFront();
+            panel.SendToBack();
             // Must follow the tabControl assignment, or the first tab goes into the unshown field
             // instance.
             AddNewTab();
@@ -308,7 +312,7 @@ namespace Pro_browser_testing
         {
             components = new Container();
             AutoScaleMode = AutoScaleMode.Font;
-            ClientSize = new Size(800, 450);
+            ClientSize = new Size(1070, 450);
             Text = "Form1";
         }
         #endregion
