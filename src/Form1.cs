@@ -145,7 +145,7 @@ namespace Pro_browser_testing
         private void NavigateToUrlInCurrentTab()
         {
             var url = urlBar.Text;
-            if (string.IsNullOrEmpty(url) || (!url.StartsWith("http://") && !url.StartsWith("https://")))
+            if (string.IsNullOrEmpty(url) || (!url.StartsWith("http://") && !url.StartsWith("https://")) || !Uri.TryCreate(url, UriKind.Absolute, out Uri uri))
             {
                 MessageBox.Show("Invalid URL. Please ensure it starts with http:// or https://");
                 return;
@@ -154,7 +154,7 @@ namespace Pro_browser_testing
             var webView = GetCurrentWebView();
             if (webView != null)
             {
-                webView.Source = new Uri(url);
+                webView.Source = uri;
                 if (!string.IsNullOrWhiteSpace(url))
                 {
                     // Records only addresses opened from the bar or a bookmark, including repeats;

@@ -108,7 +108,7 @@ namespace Pro_browser_testing.Tests
             Assert.Equal("http://two.example/", CurrentWebView.Source.ToString());
             Assert.Equal(new[] { "https://one.example/", "http://two.example/" }, Lines("searchHistory.txt"));
 
-            foreach (var invalid in new[] { "three.example", "" })
+            foreach (var invalid in new[] { "three.example", "", "http://" })
             {
                 Assert.Equal("Invalid URL. Please ensure it starts with http:// or https://", Open(invalid));
             }
